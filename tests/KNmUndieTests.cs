@@ -1,0 +1,196 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.ServiceModel;
+using KNmUndieBD;
+using Xunit;
+
+namespace KNmUndieBD.Tests
+{
+    /// <summary>The stand-in application server on a free loopback port, shared by the tests.</summary>
+    public class Server : IDisposable
+    {
+        public readonly int Port;
+        public ServiceHost Host;
+
+        public Server()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Host = KNmUndieWCF.KNmUndieWCF.Open(Port);
+        }
+
+        /// <summary>Drops every session: the host is closed and opened again on the same port.</summary>
+        public void Drop()
+        {
+            Host.Close();
+            Host = KNmUndieWCF.KNmUndieWCF.Open(Port);
+        }
+
+        public void Dispose()
+        {
+            Host.Close();
+        }
+    }
+
+    public class KNmUndieTests : IClassFixture<Server>
+    {
+        private const string Inactivity = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private readonly Server server;
+
+        public KNmUndieTests(Server server)
+        {
+            this.server = server;
+        }
+
+        private KNmUndie Connect(string user = "ana", string password = "secreto")
+        {
+            KNmUndie k = new KNmUndie();
+            k.Set_Appserver("localhost", server.Port.ToString());
+            object dataOut;
+            string txtError;
+            Assert.Equal(0, k.ProgramLogin(new object[] { user, password }, out dataOut, out txtError));
+            return k;
+        }
+
+        [Fact]
+        public void LoginIsAcceptedOrRefused()
+        {
+            using (KNmUndie k = new KNmUndie())
+            {
+                k.Set_Appserver("localhost", server.Port.ToString());
+                object dataOut;
+                string txtError;
+                Assert.Equal(1, k.ProgramLogin(new object[] { "ana", "" }, out dataOut, out txtError));
+                Assert.Equal("user and password are required", txtError);
+                Assert.Equal(0, k.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out txtError));
+                Assert.Equal("ana", ((object[])dataOut)[0]);
+            }
+        }
+
+        [Fact]
+        public void ProviderWritesAreReadBack()
+        {
+            using (KNmUndie k = Connect())
+            {
+                Midas.IAppServer app = k;
+                object ownerData = null;
+                int errorCount;
+                Assert.Equal(DBNull.Value, app.AS_ApplyUpdates("clientes", new byte[] { 1, 2 }, -1, out errorCount, ref ownerData));
+                Assert.Equal(0, errorCount);
+                app.AS_ApplyUpdates("clientes", new byte[] { 3 }, -1, out errorCount, ref ownerData);
+
+                object parameters = DBNull.Value;
+                int recsOut;
+                Assert.Equal(new byte[] { 1, 2, 3 }, app.AS_GetRecords("clientes", -1, out recsOut, 0, null, ref parameters, ref ownerData));
+                Assert.Equal(2, recsOut);
+                Assert.Equal("", parameters);
+                Assert.Contains("clientes", ((string)app.AS_GetProviderNames()).Split(','));
+            }
+        }
+
+        [Fact]
+        public void ProviderRequestsAndParams()
+        {
+            using (KNmUndie k = Connect())
+            {
+                Midas.IAppServer app = k;
+                object ownerData = null;
+                object parameters = "p1";
+                app.AS_Execute("nomina", "UPDATE", ref parameters, ref ownerData);
+                Assert.Equal("p1", app.AS_GetParams("nomina", ref ownerData));
+                Assert.Equal(1, app.AS_DataRequest("nomina", DBNull.Value));
+                Assert.Equal("fila", app.AS_RowRequest("nomina", "fila", 0, ref ownerData));
+            }
+        }
+
+        [Fact]
+        public void GenericAndSqlPassArraysBothWays()
+        {
+            using (KNmUndie k = Connect())
+            {
+                object dataOut;
+                string error;
+                Assert.Equal(2, k.Generic(new object[] { "a", 7 }, out dataOut));
+                Assert.Equal(new object[] { "a", 7 }, dataOut);
+                Assert.Equal(0, k.EjecutarSQL(new object[] { "SELECT 1", 5 }, out dataOut, out error));
+                Assert.Equal(new object[] { "SELECT 1", 5 }, dataOut);
+                Assert.Equal(1, k.EjecutarSQL(new object[] { "" }, out dataOut, out error));
+                Assert.Equal("SQL text is empty", error);
+                COMException ex = Assert.Throws<COMException>(() => k.EjecutarSQL("SELECT 1", out dataOut, out error));
+                Assert.StartsWith("System.InvalidCastException  ", ex.Message);
+            }
+        }
+
+        [Fact]
+        public void ProgramAndCompanyCalls()
+        {
+            using (KNmUndie k = Connect())
+            {
+                object dataOut;
+                k.BuscarPathProgramaArreglo(new object[] { "NM001", "NM002" }, "?x=1", "U", "ana", out dataOut);
+                Assert.Equal(new object[] { "NM001?x=1", "NM002?x=1" }, dataOut);
+                Assert.Equal(3, k.GenerarRMT(new object[] { 1, 2, 3 }));
+                k.AsignaEmpresa(new object[] { "EMP01" });
+                k.ActualizarSalidas("NM001");
+                Assert.True(Math.Abs((k.BuscarFechaServidor() - DateTime.Now).TotalMinutes) < 1);
+            }
+        }
+
+        [Fact]
+        public void ServiceFaultsKeepTheirOwnText()
+        {
+            using (KNmUndie k = Connect())
+            {
+                object ownerData = null;
+                object parameters = "";
+                Assert.Equal("command text is empty",
+                    Assert.Throws<COMException>(() => k.AS_Execute("nomina", "", ref parameters, ref ownerData)).Message);
+                Assert.Equal("program code is empty", Assert.Throws<COMException>(() => k.ActualizarSalidas("")).Message);
+            }
+        }
+
+        [Fact]
+        public void DroppedSessionIsRecoveredOrReported()
+        {
+            using (KNmUndie k = Connect())
+            {
+                object ownerData = null;
+                int errorCount;
+                k.AS_ApplyUpdates("recupera", new byte[] { 9 }, -1, out errorCount, ref ownerData);
+                server.Drop();
+                object parameters = "";
+                int recsOut;
+                Assert.Equal(new byte[] { 9 }, k.AS_GetRecords("recupera", -1, out recsOut, 0, "", ref parameters, ref ownerData));
+            }
+            using (KNmUndie k = Connect())
+            {
+                server.Drop();
+                object dataOut;
+                COMException ex = Assert.Throws<COMException>(() => k.Generic(new object[] { "a" }, out dataOut));
+                Assert.EndsWith("Exception" + Inactivity, ex.Message);
+            }
+            using (KNmUndie k = Connect())
+            {
+                server.Drop();
+                object dataOut;
+                string txtError;
+                Assert.Equal(0, k.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out txtError));
+                Assert.Equal(0, dataOut);
+                Assert.NotEmpty(txtError);
+            }
+        }
+
+        [Fact]
+        public void DisposeClosesTheChannel()
+        {
+            KNmUndie k = Connect();
+            k.Dispose();
+            object dataOut;
+            Assert.StartsWith("System.ObjectDisposedException", Assert.Throws<COMException>(() => k.Generic(new object[] { "a" }, out dataOut)).Message);
+        }
+    }
+}
