@@ -75,9 +75,8 @@ namespace KNmUndieBD
             }
             catch (CommunicationException)
             {
-                // On a dropped connection or a timeout, the call is made once more on a fresh,
-                // logged-in channel. An exception from that second call leaves this catch block as
-                // it is.
+                // On a dropped connection, the call is made once more on a fresh, logged-in
+                // channel. An exception from that second call leaves this catch block as it is.
                 InicializaServer();
                 Object x = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (x != null)
@@ -85,14 +84,10 @@ namespace KNmUndieBD
                 else
                     return DBNull.Value;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                Object x = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (x != null)
-                    return x;
-                else
-                    return DBNull.Value;
+                // A timeout is not retried: the server may already have applied the update.
+                throw new COMException(ex.GetType().FullName + Message);
             }
 
             catch (Exception ex)
@@ -336,13 +331,16 @@ namespace KNmUndieBD
         }
         /// <summary>
         /// This must be called before any other member, because until then com is null. The values
-        /// are kept so that InicializaServer can recreate the channel later.
+        /// are kept so that InicializaServer can recreate the channel later. The channel that the
+        /// new one replaces is aborted.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
             ServiceWrapper<IKNmUndieWCF> sw = new ServiceWrapper<IKNmUndieWCF>(valueA, valueB);
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = sw.Channel;
             
         }
@@ -643,14 +641,10 @@ namespace KNmUndieBD
                 pDataOUT = pArrayOUT;
                 return Result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                object[] pArrayIn = (object[])pDataIN;
-                object[] pArrayOUT;
-                int Result = com.EjecutarSQL(pArrayIn, out pArrayOUT, out pStError);
-                pDataOUT = pArrayOUT;
-                return Result;
+                // A timeout is not retried: the server may already have run the statement.
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -1,9 +1,12 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using KNmUndieBD;
+using KNmUndieBD.ServiceReference;
 using Xunit;
 
 namespace KNmUndieBD.Tests
@@ -14,25 +17,45 @@ namespace KNmUndieBD.Tests
         public readonly int Port;
         public ServiceHost Host;
 
-        public Server()
+        public Server() : this(typeof(KNmUndieWCF.KNmUndieWCF)) { }
+
+        internal Server(Type service)
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            Host = KNmUndieWCF.KNmUndieWCF.Open(Port);
+            Host = KNmUndieWCF.KNmUndieWCF.Open(Port, service);
         }
 
         /// <summary>Drops every session: the host is closed and opened again on the same port.</summary>
         public void Drop()
         {
             Host.Close();
-            Host = KNmUndieWCF.KNmUndieWCF.Open(Port);
+            Host = KNmUndieWCF.KNmUndieWCF.Open(Port, Host.Description.ServiceType);
         }
 
         public void Dispose()
         {
             Host.Close();
+        }
+    }
+
+    /// <summary>The stand-in server, answering an update or a statement a second after it has done it.</summary>
+    public class LateServer : KNmUndieWCF.KNmUndieWCF, IKNmUndieWCF
+    {
+        public new object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+        {
+            object result = base.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+            Thread.Sleep(1000);
+            return result;
+        }
+
+        public new int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
+        {
+            int result = base.EjecutarSQL(pDataIN, out pDataOUT, out pStError);
+            Thread.Sleep(1000);
+            return result;
         }
     }
 
@@ -46,13 +69,21 @@ namespace KNmUndieBD.Tests
             this.server = server;
         }
 
-        private KNmUndie Connect(string user = "ana", string password = "secreto")
+        private KNmUndie Connect(Server at = null)
         {
             KNmUndie k = new KNmUndie();
-            k.Set_Appserver("localhost", server.Port.ToString());
+            k.Set_Appserver("localhost", (at ?? server).Port.ToString());
             object dataOut;
             string txtError;
-            Assert.Equal(0, k.ProgramLogin(new object[] { user, password }, out dataOut, out txtError));
+            Assert.Equal(0, k.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out txtError));
+            return k;
+        }
+
+        /// <summary>Gives up on an answer after half a second, where the binding waits a minute.</summary>
+        private static KNmUndie Impatient(KNmUndie k)
+        {
+            object com = typeof(KNmUndie).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(k);
+            ((IContextChannel)com).OperationTimeout = TimeSpan.FromMilliseconds(500);
             return k;
         }
 
@@ -181,6 +212,31 @@ namespace KNmUndieBD.Tests
                 Assert.Equal(0, k.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out txtError));
                 Assert.Equal(0, dataOut);
                 Assert.NotEmpty(txtError);
+            }
+            using (Server late = new Server(typeof(LateServer)))
+            {
+                // The server has done the work but answers too late: reported, not sent again.
+                using (KNmUndie k = Impatient(Connect(late)))
+                {
+                    object ownerData = null;
+                    int errorCount;
+                    Assert.Equal("System.TimeoutException" + Inactivity, Assert.Throws<COMException>(
+                        () => k.AS_ApplyUpdates("tarde", new byte[] { 5 }, -1, out errorCount, ref ownerData)).Message);
+                }
+                using (KNmUndie k = Impatient(Connect(late)))
+                {
+                    object dataOut;
+                    string error;
+                    Assert.Equal("System.TimeoutException  " + Inactivity, Assert.Throws<COMException>(
+                        () => k.EjecutarSQL(new object[] { "UPDATE nomina" }, out dataOut, out error)).Message);
+                }
+            }
+            using (KNmUndie k = Connect())
+            {
+                object parameters = "";
+                object ownerData = null;
+                int recsOut;
+                Assert.Equal(new byte[] { 5 }, k.AS_GetRecords("tarde", -1, out recsOut, 0, "", ref parameters, ref ownerData));
             }
         }
 

@@ -19,9 +19,9 @@ namespace KNmUndieWCF
         private string user;
         private object company;
 
-        public static ServiceHost Open(int port)
+        public static ServiceHost Open(int port, Type service)
         {
-            ServiceHost host = new ServiceHost(typeof(KNmUndieWCF));
+            ServiceHost host = new ServiceHost(service);
             host.AddServiceEndpoint(typeof(IKNmUndieWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://127.0.0.1:" + port + "/KNmUndieWCF");
             host.Open();
             return host;
@@ -29,7 +29,7 @@ namespace KNmUndieWCF
 
         static void Main(string[] args)
         {
-            Open(int.Parse(args[0]));
+            Open(int.Parse(args[0]), typeof(KNmUndieWCF));
             Console.WriteLine("KNmUndieWCF stand-in listening on port " + args[0]);
             Thread.Sleep(Timeout.Infinite);
         }
