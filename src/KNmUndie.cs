@@ -18,7 +18,7 @@ namespace KNmUndieBD
     [Guid("DDA3773B-87FD-4A49-93B2-546F3DE81747")]
     public interface IKNmUndie
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out System.Object pDataOUT);
         System.DateTime BuscarFechaServidor();
@@ -48,8 +48,8 @@ namespace KNmUndieBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         /// <summary>
         /// Each forwarding method catches FaultException before CommunicationException. The order
         /// matters because FaultException derives from CommunicationException; reversed, service
@@ -323,7 +323,7 @@ namespace KNmUndieBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -334,11 +334,11 @@ namespace KNmUndieBD
         /// are kept so that InicializaServer can recreate the channel later. The channel that the
         /// new one replaces is aborted.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            ServiceWrapper<IKNmUndieWCF> sw = new ServiceWrapper<IKNmUndieWCF>(valueA, valueB);
+            g_host = host;
+            g_port = port;
+            ServiceWrapper<IKNmUndieWCF> sw = new ServiceWrapper<IKNmUndieWCF>(host, port);
             if (com != null)
                 ((IClientChannel)com).Abort();
             com = sw.Channel;

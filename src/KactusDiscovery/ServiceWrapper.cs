@@ -3,9 +3,8 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a channel of contract T to the application server at net.tcp://valueA:valueB/, where
-    /// valueA is the server's host and valueB its TCP port. The binding has no security; net.tcp
-    /// gives the session that the contract requires.
+    /// Opens a channel of contract T to the application server at net.tcp://host:port/. The
+    /// binding has no security; net.tcp gives the session that the contract requires.
     /// </summary>
     public class ServiceWrapper<T>
     {
@@ -13,10 +12,10 @@ namespace KactusDiscovery
 
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + Path));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/" + Path));
             Channel = factory.CreateChannel();
         }
     }
