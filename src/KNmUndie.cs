@@ -87,7 +87,7 @@ namespace KNmUndieBD
             catch (TimeoutException ex)
             {
                 // A timeout is not retried: the server may already have applied the update.
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
 
             catch (Exception ex)
@@ -194,7 +194,7 @@ namespace KNmUndieBD
             {
                 // Timeouts here are not retried. The caller gets the type name followed by the
                 // inactivity message.
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
 
             catch (Exception ex)
@@ -221,7 +221,7 @@ namespace KNmUndieBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
          
             catch (Exception ex)
@@ -247,7 +247,7 @@ namespace KNmUndieBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
 
             catch (Exception ex)
@@ -272,7 +272,7 @@ namespace KNmUndieBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
 
             catch (Exception ex)
@@ -300,7 +300,7 @@ namespace KNmUndieBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -312,7 +312,7 @@ namespace KNmUndieBD
         /// This text is reported for timeouts, and in several methods for dropped connections, in
         /// place of the exception's own message.
         /// </summary>
-        private String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private String InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         public KNmUndie() { }
 
         /// <summary>
@@ -452,11 +452,11 @@ namespace KNmUndieBD
             {
                 // No retry is attempted here. The caller has to log in again after an inactivity
                 // timeout.
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -478,11 +478,11 @@ namespace KNmUndieBD
             {
                 // These messages put two spaces between the type name and the text, unlike the
                 // record methods.
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -502,11 +502,11 @@ namespace KNmUndieBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -534,11 +534,11 @@ namespace KNmUndieBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " +Message);
+                throw new COMException(ex.GetType().FullName + "  " +InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -565,11 +565,11 @@ namespace KNmUndieBD
             }
             catch (CommunicationException ex)
             {
-               throw new COMException(ex.GetType().FullName + "  " +Message );
+               throw new COMException(ex.GetType().FullName + "  " +InactivityMessage );
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " +Message);
+                throw new COMException(ex.GetType().FullName + "  " +InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -596,11 +596,11 @@ namespace KNmUndieBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " +Message);
+                throw new COMException(ex.GetType().FullName + "  " +InactivityMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " +Message);
+                throw new COMException(ex.GetType().FullName + "  " +InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -644,7 +644,7 @@ namespace KNmUndieBD
             catch (TimeoutException ex)
             {
                 // A timeout is not retried: the server may already have run the statement.
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
