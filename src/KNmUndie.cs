@@ -555,9 +555,7 @@ namespace KNmUndieBD
 
                 object[] pArrayIn = (object[])pDataIN;
 
-                int Result = com.GenerarRMT(pArrayIn);
-
-                return Result;
+                return com.GenerarRMT(pArrayIn);
             }
             catch (FaultException ex)
             {
