@@ -11,7 +11,10 @@ using Xunit;
 
 namespace KNmUndieBD.Tests
 {
-    /// <summary>The stand-in application server on a free loopback port, shared by the tests.</summary>
+    /// <summary>
+    /// The stand-in application server on a free loopback port. Each test, and each case that follows a closed
+    /// session, gets its own: Mono's listener can lose a client that connects while a closed session is still listed.
+    /// </summary>
     public class Server : IDisposable
     {
         public readonly int Port;
@@ -59,14 +62,14 @@ namespace KNmUndieBD.Tests
         }
     }
 
-    public class KNmUndieTests : IClassFixture<Server>
+    public class KNmUndieTests : IDisposable
     {
         private const string Inactivity = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
-        private readonly Server server;
+        private readonly Server server = new Server();
 
-        public KNmUndieTests(Server server)
+        public void Dispose()
         {
-            this.server = server;
+            server.Dispose();
         }
 
         private KNmUndie Connect(Server at = null)
@@ -197,41 +200,43 @@ namespace KNmUndieBD.Tests
                 int recsOut;
                 Assert.Equal(new byte[] { 9 }, k.AS_GetRecords("recupera", -1, out recsOut, 0, "", ref parameters, ref ownerData));
             }
-            using (KNmUndie k = Connect())
+            using (Server fresh = new Server())
+            using (KNmUndie k = Connect(fresh))
             {
-                server.Drop();
+                fresh.Drop();
                 object dataOut;
                 COMException ex = Assert.Throws<COMException>(() => k.Generic(new object[] { "a" }, out dataOut));
                 Assert.EndsWith("Exception" + Inactivity, ex.Message);
             }
-            using (KNmUndie k = Connect())
+            using (Server fresh = new Server())
+            using (KNmUndie k = Connect(fresh))
             {
-                server.Drop();
+                fresh.Drop();
                 object dataOut;
                 string txtError;
                 Assert.Equal(0, k.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out txtError));
                 Assert.Equal(0, dataOut);
                 Assert.NotEmpty(txtError);
             }
+            // The server has done the work but answers too late: reported, not sent again.
             using (Server late = new Server(typeof(LateServer)))
+            using (KNmUndie k = Impatient(Connect(late)))
             {
-                // The server has done the work but answers too late: reported, not sent again.
-                using (KNmUndie k = Impatient(Connect(late)))
-                {
-                    object ownerData = null;
-                    int errorCount;
-                    Assert.Equal("System.TimeoutException" + Inactivity, Assert.Throws<COMException>(
-                        () => k.AS_ApplyUpdates("tarde", new byte[] { 5 }, -1, out errorCount, ref ownerData)).Message);
-                }
-                using (KNmUndie k = Impatient(Connect(late)))
-                {
-                    object dataOut;
-                    string error;
-                    Assert.Equal("System.TimeoutException  " + Inactivity, Assert.Throws<COMException>(
-                        () => k.EjecutarSQL(new object[] { "UPDATE nomina" }, out dataOut, out error)).Message);
-                }
+                object ownerData = null;
+                int errorCount;
+                Assert.Equal("System.TimeoutException" + Inactivity, Assert.Throws<COMException>(
+                    () => k.AS_ApplyUpdates("tarde", new byte[] { 5 }, -1, out errorCount, ref ownerData)).Message);
             }
-            using (KNmUndie k = Connect())
+            using (Server late = new Server(typeof(LateServer)))
+            using (KNmUndie k = Impatient(Connect(late)))
+            {
+                object dataOut;
+                string error;
+                Assert.Equal("System.TimeoutException  " + Inactivity, Assert.Throws<COMException>(
+                    () => k.EjecutarSQL(new object[] { "UPDATE nomina" }, out dataOut, out error)).Message);
+            }
+            using (Server fresh = new Server())
+            using (KNmUndie k = Connect(fresh))
             {
                 object parameters = "";
                 object ownerData = null;
